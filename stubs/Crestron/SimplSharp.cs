@@ -1,5 +1,5 @@
-// Stand-in for the control processor's SIMPL# SDK (namespace Crestron.SimplSharp): the error log and
-// console write to this machine's console, timers and locks hand on to System.Threading.
+// Stand-in for the control processor's SIMPL# SDK and SIMPL+ runtime (namespace Crestron.SimplSharp):
+// the error log and console write to this machine's console, timers and locks hand on to System.Threading.
 using System;
 using System.Net;
 using System.Threading;
@@ -57,5 +57,38 @@ namespace Crestron.SimplSharp
         {
             return value;
         }
+    }
+
+    public class CCriticalSection
+    {
+        readonly object lockObject = new object();
+
+        public void Enter() { Monitor.Enter(lockObject); }
+
+        public void Leave() { Monitor.Exit(lockObject); }
+    }
+
+    public class CEvent
+    {
+        readonly AutoResetEvent handle = new AutoResetEvent(false);
+
+        public void Close() { handle.Close(); }
+
+        public bool Reset() { return handle.Reset(); }
+
+        public bool Set() { return handle.Set(); }
+
+        public bool Wait(int timeOutInMs) { return handle.WaitOne(timeOutInMs); }
+    }
+
+    public class CMutex
+    {
+        readonly Mutex mutex = new Mutex();
+
+        public void Close() { mutex.Close(); }
+
+        public void ReleaseMutex() { mutex.ReleaseMutex(); }
+
+        public bool WaitForMutex() { return mutex.WaitOne(); }
     }
 }
