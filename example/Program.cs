@@ -20,6 +20,18 @@ public static class Program
         return module;
     }
 
+    // Wires the given TRIGGER outputs, runs FunctionMain and pushes ENABLE; answers ENABLE.
+    public static DigitalInput Start(UserModuleClass_GARMIN_CONNECTIQ_TRIGGERS__ZENVATIX__V1_00 module, params uint[] wired)
+    {
+        foreach (uint n in wired)
+            module.m_DigitalOutputList[n - 1].Wired = true;
+        module.FunctionMain(null);
+
+        DigitalInput enable = module.m_DigitalInputList[0];
+        enable.Value = 1;
+        return enable;
+    }
+
     public static void Main(string[] args)
     {
         if (args.Length < 4)
@@ -29,22 +41,23 @@ public static class Program
         }
 
         UserModuleClass_GARMIN_CONNECTIQ_TRIGGERS__ZENVATIX__V1_00 module = Load(args);
-        for (uint n = 1; n <= args.Length - 3; n++)
+        uint[] wired = new uint[args.Length - 3];
+        for (uint n = 1; n <= wired.Length; n++)
         {
             uint trigger = n;
-            module.m_DigitalOutputList[n - 1].Wired = true;
+            wired[n - 1] = n;
             module.m_DigitalOutputList[n - 1].Changed += value => Console.WriteLine("TRIGGER[{0}] = {1}", trigger, value);
         }
 
-        module.FunctionMain(null);
-
-        DigitalInput enable = module.m_DigitalInputList[0];
-        enable.Value = 1;
+        DigitalInput enable = Start(module, wired);
 
         string line;
         while ((line = Console.ReadLine()) != null)
-            if (line.Trim() == "0" || line.Trim() == "1")
-                enable.Value = ushort.Parse(line.Trim());
+        {
+            string command = line.Trim();
+            if (command == "0" || command == "1")
+                enable.Value = ushort.Parse(command);
+        }
 
         enable.Value = 0;
     }

@@ -20,21 +20,10 @@ public class UserModuleTests
         }
     }
 
-    // Wires the given TRIGGER outputs, runs FunctionMain and pushes ENABLE, as the control system does.
-    DigitalInput Start(params uint[] wired)
-    {
-        foreach (uint n in wired)
-            module.m_DigitalOutputList[n - 1].Wired = true;
-        module.FunctionMain(null);
-        DigitalInput enable = module.m_DigitalInputList[0];
-        enable.Value = 1;
-        return enable;
-    }
-
     [Fact]
     public void TriggerPulsesItsOutput()
     {
-        DigitalInput enable = Start(1, 2, 3);
+        DigitalInput enable = Program.Start(module, 1, 2, 3);
         Assert.Equal((200, "Trigger=2"), Http.Send(port, "/trigger", "Passcode=1234&Trigger=2"));
         Assert.Equal(new[] { "2=1", "2=0" }, changes);
         enable.Value = 0;
@@ -43,7 +32,7 @@ public class UserModuleTests
     [Fact]
     public void HighestWiredOutputSetsTheCount()
     {
-        DigitalInput enable = Start(1, 3);
+        DigitalInput enable = Program.Start(module, 1, 3);
         Assert.Equal((200, "Label1=Lights%20On&Label2=Blinds&Label3=Scene%203"), Http.Send(port, "/update", "Passcode=1234"));
         Assert.Equal((200, "Trigger=4"), Http.Send(port, "/trigger", "Passcode=1234&Trigger=4"));
         Assert.Empty(changes);
@@ -53,7 +42,7 @@ public class UserModuleTests
     [Fact]
     public void EnableFollowsTheListener()
     {
-        DigitalInput enable = Start(1);
+        DigitalInput enable = Program.Start(module, 1);
         enable.Value = 0;
         Assert.Throws<HttpRequestException>(() => Http.Send(port, "/update", "Passcode=1234"));
         enable.Value = 1;
