@@ -35,6 +35,7 @@ public class UserModuleTests
         DigitalInput enable = Program.Start(module, 1, 3);
         Assert.Equal((200, "Label1=Lights%20On&Label2=Blinds&Label3=Scene%203"), Http.Send(port, "/update", "Passcode=1234"));
         Assert.Equal((200, "Trigger=4"), Http.Send(port, "/trigger", "Passcode=1234&Trigger=4"));
+        Assert.Equal((200, "Trigger=0"), Http.Send(port, "/trigger", "Passcode=1234&Trigger=0"));
         Assert.Empty(changes);
         enable.Value = 0;
     }

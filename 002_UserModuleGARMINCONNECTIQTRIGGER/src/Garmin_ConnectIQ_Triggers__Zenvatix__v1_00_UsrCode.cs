@@ -84,9 +84,8 @@ namespace UserModule_GARMIN_CONNECTIQ_TRIGGERS__ZENVATIX__V1_00
         __context__.SourceCodeLine = 147;
         I = (ushort) ( ARGS.Index ) ; 
         __context__.SourceCodeLine = 148;
-        // Only the upper bound is checked. An Index of 0 gets through this test, and an Index
-        // larger than a ushort is truncated by the cast above before it is compared.
-        if ( Functions.TestForTrue  ( ( Functions.BoolToInt (I <= G_MAXTRIGS) )  ) ) 
+        // Only indexes from 1 up to the counted maximum reach the 1-based output array.
+        if ( Functions.TestForTrue  ( ( Functions.BoolToInt (I >= 1 && I <= G_MAXTRIGS) )  ) ) 
             { 
             __context__.SourceCodeLine = 150;
             // Setting the output high and then low straight away gives a single pulse per request,
