@@ -39,11 +39,12 @@ public class ConnectIQTests
     }
 
     [Fact]
-    public void RefusesWrongPasscodeNoBodyAndUnknownPath()
+    public void RefusesWrongPasscodeNoBodyUnknownPathAndBadTrigger()
     {
         Assert.Equal(401, Http.Send(port, "/trigger", "Passcode=4321&Trigger=2").Item1);
         Assert.Equal(418, Http.Send(port, "/trigger", null).Item1);
         Assert.Equal(404, Http.Send(port, "/other", "Passcode=1234&Trigger=2").Item1);
+        Assert.Equal(400, Http.Send(port, "/trigger", "Passcode=1234&Trigger=abc").Item1);
         Assert.Empty(fired);
         ciq.Disable();
     }

@@ -149,7 +149,13 @@ namespace Zenvatix.SimplSharp.ConnectIQ
                     switch (args.Request.Header.RequestPath)
                     {
                         case "/trigger":
-                            ushort index = UInt16.Parse(this.GetQueryValue(args.Request.ContentString, "Trigger"));
+                            ushort index;
+                            if (!UInt16.TryParse(this.GetQueryValue(args.Request.ContentString, "Trigger"), out index))
+                            {
+                                args.Response.ContentSource = ContentSource.NoContent;
+                                args.Response.Code = 400;
+                                break;
+                            }
 
                             // fire event
                             if (OnTrigger != null)
