@@ -138,7 +138,7 @@ namespace Zenvatix.SimplSharp.ConnectIQ
             labels[--idx] = label.ToString();
         }
 
-        void HandleRequest(object callback, OnHttpRequestArgs args)
+        void HandleRequest(object sender, OnHttpRequestArgs args)
         {
             if (args.Request.HasContentLength)
             {
